@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace BabilonTower
+{
+	public class kSupport  
+	{
+		/// <summary>
+		/// Needs "x,y,z"; fewer parts throw and extra parts are ignored. Vector3ToString writes
+		/// this same format.
+		/// </summary>
+		public static Vector3 StringToVector3(string str)
+		{
+			Vector3 vec;
+			string[] position = str.Split (',');
+			vec.x = float.Parse (position [0]);
+			vec.y = float.Parse (position [1]);
+			vec.z = float.Parse (position [2]);
+			return vec;
+		}
+
+		public static string Vector3ToString(Vector3 vec)
+		{
+			return vec.x.ToString () + "," + vec.y.ToString () + "," + vec.z.ToString ();
+		}
+	}	
+}
