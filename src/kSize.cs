@@ -1,0 +1,5 @@
+public class kSize
+{
+	public float width;
+	public float height;
+}
