@@ -13,7 +13,7 @@ using Xunit;
 public class GameTests : IDisposable {
     /// <summary>Seed 1: over the obstacles, left at the first junction, the same way as the warning
     /// at the second (a dead end), taps on the continue screens; no turn at the third.</summary>
-    static readonly string[] Route = { "8.55:up", "10.8:left", "16.45:up", "19.7:up", "22.9:up", "24:left", "30.9:tap", "49.2:tap" };
+    static readonly string[] Route = { "8.55:up", "10.8:left", "16.45:up", "19.7:up", "22.9:up", "24:left", "31.5:tap", "50:tap" };
 
     readonly StringWriter _output = new StringWriter();
     readonly TextWriter _console = Console.Out;
@@ -177,5 +177,104 @@ public class GameTests : IDisposable {
         GameSceneBuilder.Play(16, Route);
         Assert.Equal(270, camera.eulerAngles.y, 0);
         Assert.True(camera.position.x > _player.transform.position.x + 2.9f);
+    }
+
+    [Fact]
+    public void HittingAnObstacleEndsTheRunAndOpensTheContinueScreenThreeSecondsLater() {
+        Start(1);
+        GameSceneBuilder.Play(9);
+        Assert.Equal(PlayerState.DieObs, _player.state);
+        Assert.Contains("[audio] play hit", _output.ToString());
+        Assert.Contains("[audio] play die", _output.ToString());
+        Assert.Contains("texture gameover", Shown());
+        GameSceneBuilder.Play(11.5f);
+        Assert.DoesNotContain("Best", Shown());
+        GameSceneBuilder.Play(12);
+        Assert.Contains("\"Score: 45\"", Shown());
+        Assert.Contains("\"Best: 45\"", Shown());
+        Assert.Equal(45, kCommon.getScore());
+    }
+
+    [Fact]
+    public void BestScoreOnlyRisesOverSeveralRuns() {
+        Start(1);
+        GameSceneBuilder.Play(31.2f, Route);
+        Assert.Contains("\"Best: 200\"", Shown());
+        Start(1);
+        GameSceneBuilder.Play(12);
+        Assert.Contains("\"Score: 45\"", Shown());
+        Assert.Contains("\"Best: 200\"", Shown());
+        Assert.Equal(200, kCommon.getBestScore());
+    }
+
+    [Fact]
+    public void TapToContinueCountsDownAndRunsOnPastTheObstacleThatWasHit() {
+        Start(1);
+        GameSceneBuilder.Play(12.6f, "12.5:tap");
+        Assert.IsType<kGameScene>(kSceneManager.GetCurrentScene());
+        Assert.Contains("texture c3", Shown());
+        Assert.Contains("\"Score: 45\"", Shown());
+        Assert.DoesNotContain("Best", Shown());
+        Assert.Equal(PlayerState.Start, _player.state);
+        GameSceneBuilder.Play(17);
+        Assert.Equal(PlayerState.Run, _player.state);
+        Assert.True(_player.transform.position.z > 50);
+    }
+
+    [Fact]
+    public void ContinueClearsTheDeadEndAndAfterTheEndRebuildsThePathFromATurn() {
+        Start(1);
+        GameSceneBuilder.Play(31.6f, Route);
+        Assert.Equal(-5, Field<GameObject>(_path, "_obsEnd").transform.position.y);
+        Assert.All(Field<List<GameObject>>(_path, "_paths").GetRange(1, 3), g => Assert.True(g.activeInHierarchy));
+        GameSceneBuilder.Play(47, Route);
+        Assert.Equal(PlayerState.Die, _player.state);
+        Vector3 end = _player.transform.position;
+        GameSceneBuilder.Play(50.1f, Route);
+        Assert.Equal(1, _player.indexPath);
+        Assert.Equal(_path.GetPosition(1), _player.transform.position);
+        Assert.Equal(0, _path.GetPosition(2).z - _path.GetPosition(1).z, 3);
+        GameSceneBuilder.Play(55, Route);
+        Assert.Equal(PlayerState.Run, _player.state);
+        Assert.True(Vector3.Distance(end, _player.transform.position) > 10);
+    }
+
+    [Fact]
+    public void TouchingTheSpecialItemAddsAGemAndItComesAgainLater() {
+        Start(1);
+        GameSceneBuilder.Play(17, Route);
+        GameObject item = Field<GameObject>(_path, "_specialItem");
+        Assert.Equal(0.4f, item.transform.position.y, 3);
+        Assert.True(item.transform.position.x < _player.transform.position.x - 20);
+        GameSceneBuilder.Play(20, Route);
+        Assert.Equal(1, kCommon.getGem());
+        Assert.Contains("\"Gems: 1\"", Shown());
+        Assert.Equal(-5, item.transform.position.y);
+        Assert.Contains("[audio] play get_item", _output.ToString());
+        GameSceneBuilder.Play(45, Route);
+        Assert.Equal(2, kCommon.getGem());
+    }
+
+    [Fact]
+    public void SoundPlaysTheMusicAndEffectsAndStopsTheMusicOnTheContinueScreen() {
+        Start(1);
+        GameSceneBuilder.Play(31.6f, Route);
+        string log = _output.ToString();
+        int at = 0;
+        foreach (string line in new[] { "play BGM (loop)", "play jump", "play get_item", "play hit", "play die", "stop BGM", "play BGM (loop)" }) {
+            at = log.IndexOf("[audio] " + line, at);
+            Assert.True(at >= 0, line);
+            at++;
+        }
+    }
+
+    [Fact]
+    public void SoundOffMakesNoAudioSourceAndPlaysNothing() {
+        PlayerPrefs.SetInt("kSound", 0);
+        Start(1);
+        GameSceneBuilder.Play(31.6f, Route);
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(AudioSource)));
+        Assert.DoesNotContain("[audio]", _output.ToString());
+        Assert.Equal(PlayerState.Start, _player.state);
     }
 }
