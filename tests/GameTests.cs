@@ -69,9 +69,13 @@ public class GameTests : IDisposable {
         float z = _player.transform.position.z;
         Assert.InRange(z, 70, 73);
         Assert.Contains("\"Score: " + (int)z + "\"", Shown());
+        // The ground pieces have moved ahead twice, and the junction piece stands at the junction.
+        Assert.All(Field<List<GameObject>>(_path, "_paths"), g => Assert.True(g.transform.position.z > 56));
+        Assert.Equal(84.7f, Field<GameObject>(_path, "_bg2").transform.position.z, 1);
         Assert.Equal(1, Model.animation["stick_Run"].speed);
         Assert.Equal(15, _path.obsDistanceNode);
         GameSceneBuilder.Play(17, Route);
+        Assert.Equal(8.2f, Field<float>(UnityEngine.Object.FindObjectOfType(typeof(GameController)), "_velocity"), 4);
         Assert.Equal(1.1f, Model.animation["stick_Run"].speed, 4);
         Assert.Equal(14, _path.obsDistanceNode);
     }
