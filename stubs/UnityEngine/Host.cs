@@ -15,8 +15,7 @@ namespace UnityEngine {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroying = new List<Object>();
         internal static double now;
-        static readonly List<KeyValuePair<MonoBehaviour, IEnumerator>> waiting = new List<KeyValuePair<MonoBehaviour, IEnumerator>>();
-        static readonly Dictionary<IEnumerator, double> wakeAt = new Dictionary<IEnumerator, double>();
+        static readonly List<(MonoBehaviour owner, IEnumerator routine, double wakeAt)> waiting = new List<(MonoBehaviour, IEnumerator, double)>();
         static readonly HashSet<KeyValuePair<Rigidbody, Collider>> touching = new HashSet<KeyValuePair<Rigidbody, Collider>>();
 
         /// <summary>Empties the scene and sets the clock to 0; saved settings stay.</summary>
@@ -24,7 +23,6 @@ namespace UnityEngine {
             objects.Clear();
             destroying.Clear();
             waiting.Clear();
-            wakeAt.Clear();
             touching.Clear();
             now = 0;
             Time.deltaTime = 0;
@@ -55,10 +53,10 @@ namespace UnityEngine {
                     Call(m, "Update");
                 }
             }
-            foreach (KeyValuePair<MonoBehaviour, IEnumerator> pair in waiting.ToArray()) {
-                if (now >= wakeAt[pair.Value] - 1e-6) {
-                    waiting.Remove(pair);
-                    Resume(pair.Key, pair.Value);
+            foreach (var wait in waiting.ToArray()) {
+                if (now >= wait.wakeAt - 1e-6) {
+                    waiting.Remove(wait);
+                    Resume(wait.owner, wait.routine);
                 }
             }
             Contacts();
@@ -102,8 +100,7 @@ namespace UnityEngine {
                 return;
             }
             WaitForSeconds wait = routine.Current as WaitForSeconds;
-            wakeAt[routine] = now + (wait == null ? 1e-3 : wait.seconds);
-            waiting.Add(new KeyValuePair<MonoBehaviour, IEnumerator>(owner, routine));
+            waiting.Add((owner, routine, now + (wait == null ? 1e-3 : wait.seconds)));
         }
 
         /// <summary>Calls a script's message method, public or private, if it has one.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: GUI draws are recorded for the host to print, sounds print a
-// line when played, and animations only remember their clips, settings and the last one played.
+// line when played (and stopped), and animations only keep their clips and settings.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace UnityEngine {
         public void Stop() { Console.WriteLine("[audio] stop " + (clip == null ? "(no clip)" : clip.name)); }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public class AnimationClip : Object {
     }
@@ -69,16 +69,10 @@ namespace UnityEngine {
 
     public class Animation : Component, IEnumerable {
         readonly List<AnimationState> _states = new List<AnimationState>();
-        string _playing;
 
         public void AddClip(AnimationClip clip, string newName) { _states.Add(new AnimationState { name = newName }); }
 
-        public bool Play(string animation) {
-            _playing = animation;
-            return this[animation] != null;
-        }
-
-        public bool IsPlaying(string name) { return _playing == name; }
+        public bool Play(string animation) { return this[animation] != null; }
 
         public AnimationState this[string name] { get { return _states.Find(s => s.name == name); } }
 

@@ -98,8 +98,6 @@ namespace UnityEngine {
     public class Component : Object {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
-
-        public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
     }
 
     public class Transform : Component {
