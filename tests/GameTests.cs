@@ -129,6 +129,7 @@ public class GameTests : IDisposable {
         Assert.Equal(PlayerState.Die, _player.state);
         Assert.Equal(0, _player.transform.position.x);
         Assert.Contains("[log] End Game", _output.ToString());
+        Assert.Contains("[audio] play die", _output.ToString());
     }
 
     [Fact]

@@ -78,6 +78,10 @@ public class GameController : MonoBehaviour {
                 // node stops this frame's score at the last distance.
                 if (!_path.MovePlayer(ref _player, distance)) {
                     // Die
+                    if (_isSoundOn) {
+                        _sDie.Play();
+                    }
+
                     CallEndGame(PlayerState.Die);
                     return;
                 }
@@ -279,10 +283,6 @@ public class GameController : MonoBehaviour {
         _path.Reset(_player.state);
 
         if (_player.state == PlayerState.Die) {
-            if (_isSoundOn) {
-                _sDie.Play();
-            }
-
             _player.indexPath = 1;
             _player.gameObject.transform.position = _path.GetPosition(1);
         }
