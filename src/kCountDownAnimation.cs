@@ -34,7 +34,10 @@ public class  kCountDownAnimation : MonoBehaviour {
 		if (_index > 2) {
 			return;
 		}
-		_eplased += Time.deltaTime;
+		// OnGUI runs for each GUI event; time moves on once a frame, in the repaint.
+		if (Event.current.type == EventType.Repaint) {
+			_eplased += Time.deltaTime;
+		}
 		
 		// Grows from the screen center to 238x264 over one second.
 		float w = 119 * _eplased;

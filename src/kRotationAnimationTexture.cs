@@ -53,7 +53,8 @@ public class  kRotationAnimationTexture : MonoBehaviour
 		{
 			return;
 		}
-		float dt = Time.deltaTime;
+		// OnGUI runs for each GUI event; the swing moves on once a frame, in the repaint.
+		float dt = Event.current.type == EventType.Repaint ? Time.deltaTime : 0;
 		_eplased += dt;
 		// Direction flips every _duration seconds, so the image swings back and forth.
 		if(_eplased > _duration)

@@ -8,8 +8,8 @@ using System.Reflection;
 
 namespace UnityEngine {
     /// <summary>
-    /// What Unity's player loop does for one frame: Start, Update, coroutines, contacts, OnGUI and
-    /// destroys, for active objects in the scene only.
+    /// What Unity's player loop does for one frame: Start, Update, coroutines, contacts, OnGUI (a
+    /// layout pass, then a repaint pass) and destroys, for active objects in the scene only.
     /// </summary>
     public static class Host {
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -60,10 +60,13 @@ namespace UnityEngine {
                 }
             }
             Contacts();
-            foreach (MonoBehaviour m in Scripts()) {
-                if (m.started) {
-                    GUIUtility.angle = 0;
-                    Call(m, "OnGUI");
+            foreach (EventType type in new[] { EventType.Layout, EventType.Repaint }) {
+                Event.current = new Event { type = type };
+                foreach (MonoBehaviour m in Scripts()) {
+                    if (m.started) {
+                        GUIUtility.angle = 0;
+                        Call(m, "OnGUI");
+                    }
                 }
             }
 

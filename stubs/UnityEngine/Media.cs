@@ -21,15 +21,28 @@ namespace UnityEngine {
         }
     }
 
+    public enum EventType { Repaint, Layout }
+
+    /// <summary>The GUI event that the current OnGUI call handles.</summary>
+    public class Event {
+        public static Event current { get; internal set; }
+        public EventType type { get; internal set; }
+    }
+
+    /// <summary>Records draws in the repaint pass only, as only that pass reaches the screen.</summary>
     public static class GUI {
         public static readonly List<GUIDraw> drawn = new List<GUIDraw>();
 
         public static void Label(Rect position, string text) {
-            drawn.Add(new GUIDraw { text = text, rect = position, angle = GUIUtility.angle, pivot = GUIUtility.pivot });
+            if (Event.current.type == EventType.Repaint) {
+                drawn.Add(new GUIDraw { text = text, rect = position, angle = GUIUtility.angle, pivot = GUIUtility.pivot });
+            }
         }
 
         public static void DrawTexture(Rect position, Texture image) {
-            drawn.Add(new GUIDraw { texture = image, rect = position, angle = GUIUtility.angle, pivot = GUIUtility.pivot });
+            if (Event.current.type == EventType.Repaint) {
+                drawn.Add(new GUIDraw { texture = image, rect = position, angle = GUIUtility.angle, pivot = GUIUtility.pivot });
+            }
         }
     }
 
