@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 class kCommon  
@@ -22,8 +23,8 @@ class kCommon
 			throw new System.ArgumentException("String input must be \"**,**\"");
 		}
 		Vector2 pos = new Vector2 ();
-		pos.x = float.Parse (arStr [0]) * scale;
-		pos.y = float.Parse (arStr [1]) * scale;
+		pos.x = float.Parse (arStr [0], CultureInfo.InvariantCulture) * scale;
+		pos.y = float.Parse (arStr [1], CultureInfo.InvariantCulture) * scale;
 		return pos;
 	}
 
@@ -45,8 +46,8 @@ class kCommon
 			kConvertSize.width = Screen.width;
 			kConvertSize.height = Screen.height;
 		} else {
-			kConvertSize.width = float.Parse (arStr [0]) * scale;
-			kConvertSize.height = float.Parse (arStr [1]) * scale;
+			kConvertSize.width = float.Parse (arStr [0], CultureInfo.InvariantCulture) * scale;
+			kConvertSize.height = float.Parse (arStr [1], CultureInfo.InvariantCulture) * scale;
 		}
 		return kConvertSize;
 	}
@@ -62,19 +63,19 @@ class kCommon
 		Rect kConvertRec = new Rect ();
 		// Any count of parts other than four returns an all-zero Rect instead of throwing.
 		if (arStr.Length == 4) {
-			kConvertRec.x = float.Parse (arStr [0]) * scale + offset.x;
-			kConvertRec.y = float.Parse (arStr [1]) * scale + offset.y;
+			kConvertRec.x = float.Parse (arStr [0], CultureInfo.InvariantCulture) * scale + offset.x;
+			kConvertRec.y = float.Parse (arStr [1], CultureInfo.InvariantCulture) * scale + offset.y;
 			// "*" uses the screen size unscaled.
 			if (arStr [2] == "*") {
 				kConvertRec.width = Screen.width;
 			} else {
-				kConvertRec.width = float.Parse (arStr [2]) * scale;
+				kConvertRec.width = float.Parse (arStr [2], CultureInfo.InvariantCulture) * scale;
 			}
 
 			if (arStr [3] == "*") {
 				kConvertRec.height = Screen.height;
 			} else {
-				kConvertRec.height = float.Parse (arStr [3]) * scale;
+				kConvertRec.height = float.Parse (arStr [3], CultureInfo.InvariantCulture) * scale;
 			}
 		} 
 		return kConvertRec;
@@ -113,7 +114,7 @@ class kCommon
 	{
 		string[] arStr = data.Split(',');
 		// Needs at least four values r,g,b,a; fewer throw.
-		Color clOut = new Color(float.Parse(arStr[0]), float.Parse(arStr[1]), float.Parse(arStr[2]), float.Parse(arStr[3]));
+		Color clOut = new Color(float.Parse(arStr[0], CultureInfo.InvariantCulture), float.Parse(arStr[1], CultureInfo.InvariantCulture), float.Parse(arStr[2], CultureInfo.InvariantCulture), float.Parse(arStr[3], CultureInfo.InvariantCulture));
 		return clOut;
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using BabilonTower;
 using UnityEngine;
@@ -17,6 +18,20 @@ public class ComponentTests {
 
     static void Set(object target, string field, object value) {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    /// <summary>Runs check as on a device whose locale writes decimals with a comma.</summary>
+    static void InCommaLocale(Action check) {
+        CultureInfo saved = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try {
+            check();
+        } finally {
+            CultureInfo.CurrentCulture = saved;
+        }
     }
 
     [Fact]
@@ -72,6 +87,7 @@ public class ComponentTests {
         Assert.Equal(new Vector3(0, 1, 0), kCommon.convertGUIPosition(0, 0));
         Assert.Equal(new Vector3(0.5f, 0.25f, 0), kCommon.convertGUIPosition(384, 960));
         Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 0.4f), kCommon.convertColor("0.1,0.2,0.3,0.4"));
+        InCommaLocale(() => Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 0.4f), kCommon.convertColor("0.1,0.2,0.3,0.4")));
     }
 
     [Fact]
@@ -139,6 +155,7 @@ public class ComponentTests {
         Vector3 v = kSupport.StringToVector3("1.5,-2,3");
         Assert.Equal(new Vector3(1.5f, -2, 3), v);
         Assert.Equal("1.5,-2,3", kSupport.Vector3ToString(v));
+        InCommaLocale(() => Assert.Equal(v, kSupport.StringToVector3(kSupport.Vector3ToString(v))));
         Assert.Equal(new Vector3(1, 2, 3), kSupport.StringToVector3("1,2,3,4"));
         Assert.Throws<IndexOutOfRangeException>(() => kSupport.StringToVector3("1,2"));
     }
