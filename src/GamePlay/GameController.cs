@@ -133,12 +133,12 @@ public class GameController : MonoBehaviour {
                         if (distance > 40) {
                             m_isTouchBegin = false;
 
-                            // The slope is multiplied by 57.29578 (degrees per radian) with no
-                            // atan, so a value over 60 means a slope steeper than about 1.05,
+                            // The slope is multiplied by Mathf.Rad2Deg with no atan, so a value
+                            // over 60 means a slope steeper than about 1.05,
                             // roughly 46 degrees. A purely vertical swipe divides by zero and
                             // gives infinity, which still counts as vertical.
                             float k = (m_posE.y - m_posB.y)/(m_posE.x - m_posB.x);
-                            float a = 57.29578f * k;
+                            float a = Mathf.Rad2Deg * k;
 
                             if (Mathf.Abs(a) > 60) { // In y - axis
                                 if (m_posE.y > m_posB.y) { // Up

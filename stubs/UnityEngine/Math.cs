@@ -92,6 +92,7 @@ namespace UnityEngine {
     }
 
     public static class Mathf {
+        public const float Rad2Deg = 57.29578f;
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Clamp01(float t) { return t < 0 ? 0 : t > 1 ? 1 : t; }
