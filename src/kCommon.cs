@@ -177,7 +177,7 @@ class kCommon
 			// Each char is cast to one byte; anything above 255 loses its high bits.
 			strVal[i]=(byte)str[i];
 		}
-		return System.Text.Encoding.UTF8.GetString(strVal,0,(int)strLen);
+		return System.Text.Encoding.UTF8.GetString(strVal,0,strLen);
 	}
 
 	public static string ConvertIntToTime(int score)

@@ -439,7 +439,7 @@ namespace GamePlay {
 
             if (_nodes.Count != 0) {
                 // PathTurnType values are 0 to 2, so % 3 covers all three with near even odds.
-                _turnType = (PathTurnType)(byte)(Random.Range(0, 100) % 3);
+                _turnType = (PathTurnType)(Random.Range(0, 100) % 3);
                 Debug.Log(_turnType);
 
                 position = _nodes[_nodes.Count - 1].position;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace GamePlay {
 /// <summary>
@@ -107,8 +108,8 @@ public class PathNode {
         var split = data.Split(';');
         var temp = split[0].Split(',');
 
-        _position   = new Vector3(System.Single.Parse(temp[0], System.Globalization.CultureInfo.InvariantCulture), System.Single.Parse(temp[1], System.Globalization.CultureInfo.InvariantCulture), System.Single.Parse(temp[2], System.Globalization.CultureInfo.InvariantCulture));
-        _type       = (PathNodeType)System.Int32.Parse(split[1]);
+        _position   = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
+        _type       = (PathNodeType)int.Parse(split[1]);
     }
 
     #region property
