@@ -114,8 +114,7 @@ class kCommon
 	{
 		string[] arStr = data.Split(',');
 		// Needs at least four values r,g,b,a; fewer throw.
-		Color clOut = new Color(float.Parse(arStr[0], CultureInfo.InvariantCulture), float.Parse(arStr[1], CultureInfo.InvariantCulture), float.Parse(arStr[2], CultureInfo.InvariantCulture), float.Parse(arStr[3], CultureInfo.InvariantCulture));
-		return clOut;
+		return new Color(float.Parse(arStr[0], CultureInfo.InvariantCulture), float.Parse(arStr[1], CultureInfo.InvariantCulture), float.Parse(arStr[2], CultureInfo.InvariantCulture), float.Parse(arStr[3], CultureInfo.InvariantCulture));
 	}
 
 	public static int getScore()
@@ -212,7 +211,6 @@ class kCommon
 		{
 			strSec = sec.ToString();
 		}
-		string strTemp = strHour+":"+strMin+":"+strSec;
-		return strTemp;
+		return strHour+":"+strMin+":"+strSec;
 	}
 }

@@ -67,13 +67,10 @@ public class GameController : MonoBehaviour {
     void Update () {
         // Only the Play state moves anything; Countdown and End leave the frame idle until
         // finishCountDown or ContinueGame changes the state.
-        GameState state = _state;
-
-        switch (state) {
+        switch (_state) {
             case GameState.Play:
 
-                float deltaT = Time.deltaTime;
-                float distance = deltaT * _velocity;
+                float distance = Time.deltaTime * _velocity;
                 // The player is moved before the path and score are updated, so a death on the End
                 // node stops this frame's score at the last distance.
                 if (!_path.MovePlayer(ref _player, distance)) {

@@ -147,8 +147,7 @@ namespace GamePlay {
 
             player.indexPath = currIndex;
 
-            PathNodeType nodeType  = _nodes[currIndex].type;
-            switch (nodeType) {
+            switch (_nodes[currIndex].type) {
                 case PathNodeType.None:
                 break;
 
@@ -194,10 +193,9 @@ namespace GamePlay {
             // Turn input is taken on any frame after a ListenEvent node until InitPath clears the
             // flag; with no Left or Right input it returns early and keeps listening.
             if (_isListen) {
-                 PlayerMove pMove   = player.move;
                  bool isCreateObs       = true;
 
-                switch (pMove) {
+                switch (player.move) {
                     case PlayerMove.Left:
                     // The yaw is kept in the range 0 to 359 in steps of 90, which is what the
                     // exact checks in MovePath and FixPath expect.
@@ -650,13 +648,9 @@ namespace GamePlay {
             List<PathNode> pNode = new List<PathNode>();
 
             var data = Resources.Load(filename);
-            var stringData = data.ToString();
-
-            var node = stringData.Split('|');
+            var node = data.ToString().Split('|');
             foreach (string str in node) {
-                var path = new PathNode(str);
-
-                pNode.Add(path);
+                pNode.Add(new PathNode(str));
             }
 
             return pNode;

@@ -91,10 +91,9 @@ namespace GamePlay
 		{
 			get
 			{
-				float curTime = Time.time;
 				// A move older than 5 seconds reads as None, and reading it clears the stored
 				// move.
-				if(curTime - _moveTime > 5)
+				if(Time.time - _moveTime > 5)
 				{
 					_move = PlayerMove.None;
 				}
