@@ -369,8 +369,8 @@ namespace GamePlay {
             if (pState == PlayerState.Die) {
                 _nodes.RemoveRange(0, _nodes.Count);
 
-                int rmCount = 0, lastCount;
-                PathNode left, newNode;
+                int i = 0, lastCount;
+                PathNode node, newNode;
                 if (Random.Range(0, 100) % 2 == 0) {
                     _rotation.y -= 90;
                     if (_rotation.y < 0) {
@@ -378,11 +378,11 @@ namespace GamePlay {
                     }
 
                     lastCount = _bg2LeftNode.Count;
-                    for (; rmCount < lastCount; rmCount++) {
-                        left = _bg2LeftNode[rmCount];
+                    for (; i < lastCount; i++) {
+                        node = _bg2LeftNode[i];
                         newNode = new PathNode();
-                        newNode.position = _matrix.MultiplyPoint3x4(left.position);
-                        newNode.type = left.type;
+                        newNode.position = _matrix.MultiplyPoint3x4(node.position);
+                        newNode.type = node.type;
 
                         _nodes.Add(newNode);
                     }
@@ -393,11 +393,11 @@ namespace GamePlay {
                     }
 
                     lastCount = _bg2RightNode.Count;
-                    for (; rmCount < lastCount; rmCount++) {
-                        left = _bg2RightNode[rmCount];
+                    for (; i < lastCount; i++) {
+                        node = _bg2RightNode[i];
                         newNode = new PathNode();
-                        newNode.position = _matrix.MultiplyPoint3x4(left.position);
-                        newNode.type = left.type;
+                        newNode.position = _matrix.MultiplyPoint3x4(node.position);
+                        newNode.type = node.type;
 
                         _nodes.Add(newNode);
                     }
